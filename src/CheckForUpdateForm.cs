@@ -90,6 +90,7 @@ namespace talrovel
         }
         private static void setCheckForUpdatesEnabled(bool status)
         {
+            Directory.CreateDirectory(AutoUpdateFile.Substring(0, AutoUpdateFile.LastIndexOf('\\')));
             FileStream fs = File.Create(AutoUpdateFile);
             fs.WriteByte(status ? (byte)1 : (byte)0);
             fs.Flush();
