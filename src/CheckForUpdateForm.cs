@@ -32,6 +32,7 @@ namespace talrovel
     public partial class CheckForUpdateForm : Form
     {
         private static String AutoUpdateFile     =   Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\talrovel\\update.bin";
+        private static String UpdateServer       =   Environment.GetEnvironmentVariable("TALROVEL_UPDATE_SERVER") ?? "https://www.updates.example";
         public CheckForUpdateForm()
         {
             InitializeComponent();
@@ -44,12 +45,12 @@ namespace talrovel
         }
         public static void CheckForUpdate(String version, int requestID, DMDAsyncRequestCallback callback, bool forceCheck) {
             if (DMDAsyncRequest.IsLoading) return;
-            new DMDAsyncRequest().Load("https://www.updates.example/php/update.php?"+version, requestID, callback, forceCheck);
+            new DMDAsyncRequest().Load(UpdateServer + "/php/update.php?"+version, requestID, callback, forceCheck);
         }
 
         public void ShowDownloadLink(Version serverVersion, String versionName) {
             llStatus.Text = "A newer version of TalroVel v" + serverVersion + " is now available for download\n\n";
-            String dl = "https://www.updates.example/software/TalroVel_v" + serverVersion + versionName +".zip";
+            String dl = UpdateServer + "/software/TalroVel_v" + serverVersion + versionName +".zip";
             llStatus.Text += dl;
             llStatus.LinkArea = new LinkArea(llStatus.Text.Length - dl.Length, dl.Length);
             llStatus.Text += "\n\nClose and uninstall the current version before installing the new one";
