@@ -14,6 +14,9 @@ using Xunit;
 
 public class ProgramTests
 {
+    // Deleted where a test needs the setting as on a fresh machine: automatic checks on
+    private static readonly String SettingFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "talrovel");
+
     private static LinkLabel Status(Program program)
     {
         return (LinkLabel)program.Form.Controls["llStatus"];
@@ -82,18 +85,31 @@ public class ProgramTests
     [Fact]
     public void CheckboxTurnsAutomaticChecksOffAndOn()
     {
-        String folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "talrovel");
-        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        if (Directory.Exists(SettingFolder)) Directory.Delete(SettingFolder, true);
         Program program = new Program();
         program.Form.Show();
         CheckBox automatic = (CheckBox)program.Form.Controls["checkBox1"];
         Assert.True(automatic.Checked);
         automatic.Checked = false;
-        Assert.Equal(new byte[] { 0 }, File.ReadAllBytes(Path.Combine(folder, "update.bin")));
+        Assert.Equal(new byte[] { 0 }, File.ReadAllBytes(Path.Combine(SettingFolder, "update.bin")));
         Assert.False(CheckForUpdateForm.isAutomaticUpdateEnabled());
         automatic.Checked = true;
         Assert.True(CheckForUpdateForm.isAutomaticUpdateEnabled());
         program.Form.Close();
+    }
+
+    [Fact]
+    public async Task StartAsksTheConfiguredServerWithItsVersionAndEndsWhenNotNewer()
+    {
+        if (Directory.Exists(SettingFolder)) Directory.Delete(SettingFolder, true);
+        int port = DMDAsyncRequestTests.FreePort();
+        Task<String> asked = DMDAsyncRequestTests.Serve(port, "1.0.0");
+        ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + typeof(Program).Assembly.Location + "\"");
+        start.UseShellExecute = false;
+        start.EnvironmentVariables["TALROVEL_UPDATE_SERVER"] = "http://127.0.0.1:" + port;
+        Process program = Process.Start(start);
+        Assert.True(program.WaitForExit(30000));
+        Assert.Equal("/php/update.php?1.0.0", await asked);
     }
 }
 
@@ -116,7 +132,7 @@ public class DMDAsyncRequestTests
         }
     }
 
-    private static int FreePort()
+    internal static int FreePort()
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -127,7 +143,7 @@ public class DMDAsyncRequestTests
 
     // An update server on 127.0.0.1 that answers one request with the reply, and tells what was asked;
     // it closes after 30 s, so that a test whose request never comes fails
-    private static Task<String> Serve(int port, String reply)
+    internal static Task<String> Serve(int port, String reply)
     {
         HttpListener listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -172,18 +188,5 @@ public class DMDAsyncRequestTests
         Assert.False(answer.Success);
         Assert.False(answer.ForceCheck);
         Assert.Equal(3, answer.RequestID);
-    }
-
-    [Fact]
-    public async Task StartAsksTheConfiguredServerWithItsVersionAndEndsWhenNotNewer()
-    {
-        int port = FreePort();
-        Task<String> asked = Serve(port, "1.0.0");
-        ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + typeof(Program).Assembly.Location + "\"");
-        start.UseShellExecute = false;
-        start.EnvironmentVariables["TALROVEL_UPDATE_SERVER"] = "http://127.0.0.1:" + port;
-        Process program = Process.Start(start);
-        Assert.True(program.WaitForExit(30000));
-        Assert.Equal("/php/update.php?1.0.0", await asked);
     }
 }
