@@ -43,8 +43,10 @@ namespace talrovel
             foreach (String file in Directory.GetFiles(folder))
             {
                 Match match = Release.Match(Path.GetFileName(file));
-                if (!match.Success || (newest != null && new Version(match.Groups[1].Value) <= newest)) continue;
-                newest = new Version(match.Groups[1].Value);
+                if (!match.Success) continue;
+                Version version = new Version(match.Groups[1].Value);
+                if (newest != null && version <= newest) continue;
+                newest = version;
                 name = match.Groups[2].Value;
             }
             if (newest == null) return null;
