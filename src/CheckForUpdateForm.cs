@@ -104,7 +104,8 @@ namespace talrovel
         }
         private void CheckForUpdateForm_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawRectangle(new Pen(Brushes.Black, 2), this.DisplayRectangle);
+            using (Pen pen = new Pen(Brushes.Black, 2))
+                e.Graphics.DrawRectangle(pen, this.DisplayRectangle);
         }
     }
 }

@@ -27,6 +27,7 @@ namespace talrovel
             this.forceCheck = forceCheck;
 
             IsLoading = true;
+            evt.Reset();
             new Thread(() =>
             {
                 this.callback = callback;
@@ -73,7 +74,17 @@ namespace talrovel
         private void ReadCallBack(IAsyncResult asyncResult)
         {
             RequestState rs = (RequestState)asyncResult.AsyncState;
-            int read = rs.ResponseStream.EndRead(asyncResult);
+            int read;
+            try
+            {
+                read = rs.ResponseStream.EndRead(asyncResult);
+            }
+            catch (Exception)
+            {
+                //Connection dropped/timed out while reading...
+                callback.onRequestFinished(false, forceCheck, requestID, new StringBuilder());
+                return;
+            }
             //Read has returned data
             if (read > 0)
             {

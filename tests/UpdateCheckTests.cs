@@ -182,11 +182,29 @@ public class DMDAsyncRequestTests
     }
 
     [Fact]
-    public void LoadFailsWhereNothingListens()
+    public void LoadFailsWhereNothingListensOrTheReplyBreaksOff()
     {
         Answer answer = Load("http://127.0.0.1:" + FreePort() + "/php/update.php?1.0.0", 3, false);
         Assert.False(answer.Success);
         Assert.False(answer.ForceCheck);
         Assert.Equal(3, answer.RequestID);
+
+        // The connection drops while the reply's body is read
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        Task.Run(() =>
+        {
+            using (Socket client = listener.AcceptSocket())
+            {
+                client.Receive(new byte[4096]);
+                client.Send(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 100\r\n\r\n1.1"));
+                Thread.Sleep(500);
+                client.LingerState = new LingerOption(true, 0);
+            }
+            listener.Stop();
+        });
+        answer = Load("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/php/update.php?1.0.0", 4, false);
+        Assert.False(answer.Success);
+        Assert.Equal(4, answer.RequestID);
     }
 }
