@@ -30,7 +30,7 @@ namespace talrovel
         {
             this.llStatus = new System.Windows.Forms.LinkLabel();
             this.btnClose = new System.Windows.Forms.Button();
-            this.checkBox1 = new System.Windows.Forms.CheckBox();
+            this.chkAutoUpdate = new System.Windows.Forms.CheckBox();
             this.SuspendLayout();
             // 
             // llStatus
@@ -56,16 +56,16 @@ namespace talrovel
             this.btnClose.UseVisualStyleBackColor = true;
             this.btnClose.Click += new System.EventHandler(this.btnClose_Click);
             // 
-            // checkBox1
+            // chkAutoUpdate
             // 
-            this.checkBox1.AutoSize = true;
-            this.checkBox1.Location = new System.Drawing.Point(13, 294);
-            this.checkBox1.Name = "checkBox1";
-            this.checkBox1.Size = new System.Drawing.Size(318, 24);
-            this.checkBox1.TabIndex = 2;
-            this.checkBox1.Text = "Automatically check for updates on start";
-            this.checkBox1.UseVisualStyleBackColor = true;
-            this.checkBox1.CheckedChanged += new System.EventHandler(this.checkBox1_CheckedChanged);
+            this.chkAutoUpdate.AutoSize = true;
+            this.chkAutoUpdate.Location = new System.Drawing.Point(13, 294);
+            this.chkAutoUpdate.Name = "chkAutoUpdate";
+            this.chkAutoUpdate.Size = new System.Drawing.Size(318, 24);
+            this.chkAutoUpdate.TabIndex = 2;
+            this.chkAutoUpdate.Text = "Automatically check for updates on start";
+            this.chkAutoUpdate.UseVisualStyleBackColor = true;
+            this.chkAutoUpdate.CheckedChanged += new System.EventHandler(this.chkAutoUpdate_CheckedChanged);
             // 
             // CheckForUpdateForm
             // 
@@ -73,7 +73,7 @@ namespace talrovel
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(826, 331);
             this.ControlBox = false;
-            this.Controls.Add(this.checkBox1);
+            this.Controls.Add(this.chkAutoUpdate);
             this.Controls.Add(this.btnClose);
             this.Controls.Add(this.llStatus);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
@@ -95,6 +95,6 @@ namespace talrovel
 
         private System.Windows.Forms.LinkLabel llStatus;
         private System.Windows.Forms.Button btnClose;
-        private System.Windows.Forms.CheckBox checkBox1;
+        private System.Windows.Forms.CheckBox chkAutoUpdate;
     }
 }

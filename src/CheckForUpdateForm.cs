@@ -68,7 +68,7 @@ namespace talrovel
         }
         private void Form1_Load(object sender, EventArgs e)
         {
-            checkBox1.Checked = isCheckForUpdatesEnabled();
+            chkAutoUpdate.Checked = isCheckForUpdatesEnabled();
         }
         private void llStatus_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
@@ -98,9 +98,9 @@ namespace talrovel
             fs.Close();
         }
 
-        private void checkBox1_CheckedChanged(object sender, EventArgs e)
+        private void chkAutoUpdate_CheckedChanged(object sender, EventArgs e)
         {
-            setCheckForUpdatesEnabled(checkBox1.Checked);
+            setCheckForUpdatesEnabled(chkAutoUpdate.Checked);
         }
         private void CheckForUpdateForm_Paint(object sender, PaintEventArgs e)
         {

@@ -88,7 +88,7 @@ public class ProgramTests
         if (Directory.Exists(SettingFolder)) Directory.Delete(SettingFolder, true);
         Program program = new Program();
         program.Form.Show();
-        CheckBox automatic = (CheckBox)program.Form.Controls["checkBox1"];
+        CheckBox automatic = (CheckBox)program.Form.Controls["chkAutoUpdate"];
         Assert.True(automatic.Checked);
         automatic.Checked = false;
         Assert.Equal(new byte[] { 0 }, File.ReadAllBytes(Path.Combine(SettingFolder, "update.bin")));
