@@ -84,7 +84,7 @@ namespace talrovel
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Check For Updates";
             this.TopMost = true;
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.CheckForUpdateForm_Load);
             this.Paint += new System.Windows.Forms.PaintEventHandler(this.CheckForUpdateForm_Paint);
             this.ResumeLayout(false);
             this.PerformLayout();

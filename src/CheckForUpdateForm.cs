@@ -66,7 +66,7 @@ namespace talrovel
             llStatus.LinkArea = new LinkArea(0, 0);
             llStatus.Refresh();
         }
-        private void Form1_Load(object sender, EventArgs e)
+        private void CheckForUpdateForm_Load(object sender, EventArgs e)
         {
             chkAutoUpdate.Checked = isCheckForUpdatesEnabled();
         }
