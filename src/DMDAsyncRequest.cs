@@ -41,7 +41,7 @@ namespace talrovel
                 RequestState rs = new RequestState();
                 rs.Request = request; //give RequestState a request object
 
-                IAsyncResult result = request.BeginGetResponse(new AsyncCallback(RespCallback), rs);
+                request.BeginGetResponse(new AsyncCallback(RespCallback), rs);
                 evt.WaitOne();
                 IsLoading = false;
             }).Start();
@@ -57,7 +57,7 @@ namespace talrovel
                 {
                     HttpWebResponse resp = (HttpWebResponse)request.EndGetResponse(ar);
                     rs.ResponseStream = resp.GetResponseStream();
-                    IAsyncResult readres = rs.ResponseStream.BeginRead(rs.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), rs);
+                    rs.ResponseStream.BeginRead(rs.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), rs);
                 }
                 catch (Exception)
                 {
@@ -89,7 +89,7 @@ namespace talrovel
             if (read > 0)
             {
                 rs.RequestData.Append(Encoding.ASCII.GetString(rs.BufferRead, 0, read));
-                IAsyncResult res = rs.ResponseStream.BeginRead(rs.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), rs);
+                rs.ResponseStream.BeginRead(rs.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), rs);
             }
             else //No data, request is ready
             {
